@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using UnityEngine;
 using TarotCardGame.Player;
+using TarotCardGame.Audio;
 
 namespace TarotCardGame.Cards
 {

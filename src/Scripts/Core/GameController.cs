@@ -20,6 +20,7 @@ namespace TarotCardGame.Core {
 
         private WhoseTurn whoseTurn;
         public int currentTurnCount;
+		private bool isGameOver;
 
     #endregion
 
@@ -48,12 +49,25 @@ namespace TarotCardGame.Core {
 
 		// Handle Player death
 		public void HandlePlayerDeath() {
-			
+			EndGame("Defeat");
 		}
 
 		// Handle Enemy death
 		public void HandleEnemyDeath() {
+			EndGame("Victory");
+		}
 
+		// Announces the result once; no turn starts after it
+		private void EndGame(string result) {
+			if (isGameOver) {
+				return;
+			}
+
+			isGameOver = true;
+			whoseTurn = WhoseTurn.Enemy;
+			Singleton<VisualEventManager>.Instance.CreateVisualEvent(() => {
+				Singleton<UIController>.Instance.DoTurnChanceNotification(result);
+			});
 		}
 
     #endregion
@@ -61,6 +75,9 @@ namespace TarotCardGame.Core {
     #region Player or Enemy turn functions
 
 		public void StartNewPlayerTurn() {
+			if (isGameOver) {
+				return;
+			}
             Debug.Log("Current turn count is:" + currentTurnCount);
 			currentTurnCount += 1;
 			var turnCount = currentTurnCount;
@@ -97,6 +114,9 @@ namespace TarotCardGame.Core {
 		}
 
 		public void StartNewEnemyTurn() {
+			if (isGameOver) {
+				return;
+			}
 			var turnCount = currentTurnCount;
 
             Singleton<VisualEventManager>.Instance.CreateVisualEvent(

@@ -163,7 +163,7 @@ namespace TarotCardGame.EnemyLogic
                 nextAction = currentEnemy.possibleActions[RandomGenerator.NumberBetween(0, 5)];
                 currentEnemy.myNextAction = nextAction;
             }
-            else if (currentEnemy.currentHealth < 30 && currentEnemy.currentHealth > 15)
+            else if (currentEnemy.currentHealth <= 30 && currentEnemy.currentHealth > 15)
             {
                 nextAction = currentEnemy.possibleActions[RandomGenerator.NumberBetween(6, 11)];
                 currentEnemy.myNextAction = nextAction;
@@ -182,19 +182,19 @@ namespace TarotCardGame.EnemyLogic
             if (currentEnemy.currentHealth > 30)
             {
                 nextAction = currentEnemy.possibleActions[RandomGenerator.NumberBetween(0, 5)];
-                currentEnemy.myNextAction = nextAction;
+                currentEnemy.myNextActionNext = nextAction;
                
             }
-            else if (currentEnemy.currentHealth < 30 && currentEnemy.currentHealth > 15)
+            else if (currentEnemy.currentHealth <= 30 && currentEnemy.currentHealth > 15)
             {
                 nextAction = currentEnemy.possibleActions[RandomGenerator.NumberBetween(6, 11)];
-                currentEnemy.myNextAction = nextAction;
+                currentEnemy.myNextActionNext = nextAction;
                
             }
             else
             {
                 nextAction = currentEnemy.possibleActions[RandomGenerator.NumberBetween(12, 18)];
-                currentEnemy.myNextAction = nextAction;
+                currentEnemy.myNextActionNext = nextAction;
                
             }
         }
@@ -269,6 +269,11 @@ namespace TarotCardGame.EnemyLogic
         public void ResolveEnemyActionNext()
         {
             EnemyAction nextAction = CurrentEnemy.myNextActionNext;
+            if (nextAction == null)
+            {
+                return;
+            }
+            CurrentEnemy.myNextActionNext = null;
             //check for intent type and then get value
             if (nextAction.actionType == EnemyActionType.DamagePlayer)
             {

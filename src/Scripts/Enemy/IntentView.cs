@@ -30,6 +30,14 @@ namespace TarotCardGame.EnemyLogic
 
             cg.DOFade(1, 1);
 
+            intentImage.sprite = data.actionType switch
+            {
+                EnemyActionType.DamagePlayer => attackSprite,
+                EnemyActionType.GainBlockSelf => defendSprite,
+                EnemyActionType.DebuffPlayer => debuffSprite,
+                _ => buffSprite
+            };
+
             // if the intent does damage!
             if (data.actionType == EnemyActionType.DamagePlayer)
             {

@@ -143,7 +143,7 @@ namespace TarotCardGame.Player {
 			
 			Singleton<VisualEventManager>.Instance.CreateVisualEvent(() => AutoUpdateHealthGUI(currentHealth));
 			if (currentPlayer.currentHealth <= 0) {
-				Singleton<GameController>.Instance.HandleEnemyDeath();
+				Singleton<GameController>.Instance.HandlePlayerDeath();
 			}
 		}
 

@@ -1,0 +1,9 @@
+using UnityEngine;
+
+namespace TarotCardGame.Cards
+{
+    public class HandSlots : MonoBehaviour
+    {
+        public Transform[] Children;
+    }
+}

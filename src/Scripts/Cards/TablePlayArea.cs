@@ -1,0 +1,8 @@
+using UnityEngine;
+
+namespace TarotCardGame.Cards
+{
+    public class TablePlayArea : MonoBehaviour
+    {
+    }
+}

@@ -1,0 +1,8 @@
+namespace TarotCardGame.Cards
+{
+    public enum VisualStates
+    {
+        Transition,
+        Hand
+    }
+}

@@ -1,0 +1,6 @@
+namespace TarotCardGame.Core {
+	public enum WhoseTurn {
+		Player,
+		Enemy
+	}
+}

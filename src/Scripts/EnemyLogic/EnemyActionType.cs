@@ -1,0 +1,9 @@
+namespace TarotCardGame.EnemyLogic {
+	public enum EnemyActionType {
+		DamagePlayer,
+		BuffSelf,
+		DebuffPlayer,
+		GainBlockSelf,
+		GainHealthSelf
+	}
+}

@@ -1,0 +1,6 @@
+namespace TarotCardGame.VisualEventQueueSystem {
+	public enum QueuePosition {
+		Front,
+		Back
+	}
+}
