@@ -118,6 +118,12 @@ namespace GameTests {
 			Enemy.myNextActionNext = Action(EnemyActionType.DamagePlayer, 4);
 			EndTurn(Action(EnemyActionType.DamagePlayer, 3));
 			Assert.Equal(40, Player.currentHealth);
+
+			var attack = Action(EnemyActionType.DamagePlayer, 3);
+			EnemyController.Instance.AddBuff(Enemy, Effect(CardEffectType.DamageIncrease, 2, 5));
+			Enemy.myNextActionNext = attack;
+			EndTurn(attack);
+			Assert.Equal((30, 3), (Player.currentHealth, attack.damageAmount));
 		}
 
 		[Fact]
@@ -160,13 +166,22 @@ namespace GameTests {
 
 		[Theory]
 		[InlineData(CardEffectType.ApplyPassiveToEnemy, 48)]
-		[InlineData(CardEffectType.AttackScaling, 45)]
 		[InlineData(CardEffectType.Temperance, 59)]
 		public void CardsThatAlterDamageChangeThePlayersAttack(CardEffectType type, int enemyHealth) {
 			Player.currentMana = 2;
 			Play(1, Effect(type, duration: 1));
 			Play(1, Effect(CardEffectType.DealDamage, 6));
 			Assert.Equal(enemyHealth, Enemy.currentHealth);
+		}
+
+		[Fact]
+		public void AttackScalingDoublesTheNextAttackThenHalvesTheOneAfter() {
+			Player.currentMaxMana = Player.currentMana = 4;
+			Play(1, Effect(CardEffectType.AttackScaling, duration: 1));
+			foreach (var enemyHealth in new[] { 48, 45, 39 }) {
+				Play(1, Effect(CardEffectType.DealDamage, 6));
+				Assert.Equal(enemyHealth, Enemy.currentHealth);
+			}
 		}
 
 		[Theory]

@@ -206,16 +206,17 @@ namespace TarotCardGame.EnemyLogic
             if (nextAction.actionType == EnemyActionType.DamagePlayer)
             {
                 //damage player
+                int damageAmount = nextAction.damageAmount;
                 foreach (var buff in currentEnemy.buffs)
                 {
                     // check for damage increase
                     if (buff.effectType == CardEffectType.DamageIncrease)
                     {
-                        nextAction.damageAmount += buff.damageAmount;
+                        damageAmount += buff.damageAmount;
                     }
                 }
-                Singleton<PlayerController>.Instance.ModifyHealth(Singleton<PlayerController>.Instance.CurrentPlayer, -nextAction.damageAmount);
-                Debug.Log("Enemy action damage, damage amount  =  " + nextAction.damageAmount);
+                Singleton<PlayerController>.Instance.ModifyHealth(Singleton<PlayerController>.Instance.CurrentPlayer, -damageAmount);
+                Debug.Log("Enemy action damage, damage amount  =  " + damageAmount);
             }
             else if (nextAction.actionType == EnemyActionType.BuffSelf)
             {
@@ -278,16 +279,17 @@ namespace TarotCardGame.EnemyLogic
             if (nextAction.actionType == EnemyActionType.DamagePlayer)
             {
                 //damage player
+                int damageAmount = nextAction.damageAmount;
                 foreach (var buff in currentEnemy.buffs)
                 {
                     // check for damage increase
                     if (buff.effectType == CardEffectType.DamageIncrease)
                     {
-                        nextAction.damageAmount += buff.damageAmount;
+                        damageAmount += buff.damageAmount;
                     }
                 }
-                Singleton<PlayerController>.Instance.ModifyHealth(Singleton<PlayerController>.Instance.CurrentPlayer, -nextAction.damageAmount);
-                Debug.Log("Enemy action damage, damage amount  =  " + nextAction.damageAmount);
+                Singleton<PlayerController>.Instance.ModifyHealth(Singleton<PlayerController>.Instance.CurrentPlayer, -damageAmount);
+                Debug.Log("Enemy action damage, damage amount  =  " + damageAmount);
             }
             else if (nextAction.actionType == EnemyActionType.BuffSelf)
             {

@@ -357,7 +357,7 @@ namespace TarotCardGame.Cards
                     if(effect.effectType == CardEffectType.AttackScaling)
                     {
                         EnemyController.Instance.ModifyHealth(enemey, -(cardEffect.damageAmount * 2));
-                        PlayerController.Instance.CurrentPlayer.buffs.RemoveAll(x => x.effectType == CardEffectType.None);
+                        PlayerController.Instance.CurrentPlayer.buffs.Remove(effect);
 
                         PlayerController.Instance.AddDebuff(PlayerController.Instance.CurrentPlayer, effect);
 
@@ -367,19 +367,22 @@ namespace TarotCardGame.Cards
                         }
 
                         noDoubleDamage = true;
+                        break;
                     }
                 }
 
                 foreach(CardEffect effect in PlayerController.Instance.CurrentPlayer.debuffs)
                 {
-                    if(effect.effectType == CardEffectType.AttackScaling)
+                    if(effect.effectType == CardEffectType.AttackScaling && noDoubleDamage == false)
                     {
                         if(cardEffect.vfx != null)
                             {
                                     cardEffect.vfx.Play();
                             }
                         EnemyController.Instance.ModifyHealth(enemey, -(cardEffect.damageAmount / 2));
-                        PlayerController.Instance.CurrentPlayer.debuffs.RemoveAll(x => x.effectType == CardEffectType.None);
+                        PlayerController.Instance.CurrentPlayer.debuffs.Remove(effect);
+                        noDoubleDamage = true;
+                        break;
                     }
                 }
 
