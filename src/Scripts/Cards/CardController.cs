@@ -153,10 +153,10 @@ namespace TarotCardGame.Cards
             cvm.manaText.text = manaCost;
             if (card != null)
             {
-                cvm.manaText.text = manaCost.ToString();
+                cvm.manaText.text = manaCost;
                 if (cvm.manaText3D)
                 {
-                    cvm.manaText3D.text = manaCost.ToString();
+                    cvm.manaText3D.text = manaCost;
                 }
                 if (cvm.myPreviewCard != null)
                 {
